@@ -52,7 +52,7 @@ namespace DBEngineInternal
         }
         public bool IsUnique
         {
-            get { return Convert.ToBoolean(fRow["fsUnique"]); }
+            get { return Convert.ToBoolean(fRow["IsUnique"]); }
         }
         public bool IsKey
         {

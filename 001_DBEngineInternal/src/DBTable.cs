@@ -108,6 +108,11 @@ namespace DBEngineInternal
             return fFields.GotoAbsolute(APosition);
         }
 
+        public bool EOF()
+        {
+            return fFields.EOF();
+        }
+
         public bool BOF()
         {
             return fFields.BOF();
