@@ -82,7 +82,7 @@ namespace Tests
         [Fact]
         public void UninstallOnlyUnregisters()
         {
-            Run("");
+            Assert.Equal("", Run(""));
             Assert.NotNull(RegisteredClsid());
 
             string log = NewLog();
