@@ -59,6 +59,7 @@ namespace Tests
             Assert.Equal("plum", table.Fields["name"].AsString);
             Assert.Equal(7, table.Fields["qty"].AsInteger);
             table.Close();
+            table.Close();
 
             engine.Disconnect();
             Assert.False(engine.Connected);
@@ -125,6 +126,12 @@ namespace Tests
 
             Assert.True(File.Exists(configured));
             Assert.False(File.Exists(Path.Combine(folder, "named.sdf")));
+
+            // The key in lower case, last, with no semicolon after its value but a space.
+            string lastEntry = Path.Combine(folder, "last.sqlite");
+            File.WriteAllText(Path.Combine(folder, "CONNECTION.CONFIG"), "Version=3; data source=" + lastEntry + " ");
+            Connect("named.sdf").Disconnect();
+            Assert.True(File.Exists(lastEntry));
         }
 
         [Fact]

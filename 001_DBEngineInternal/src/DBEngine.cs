@@ -55,10 +55,11 @@ namespace DBEngineInternal
 
         private string GetDatasourceFromConnectionString(string ConnectionString)
         {
-            // The lazy match stops at the first semicolon. For example, "Data Source =
-            // C:\db\a.sdf; password=x" yields " C:\db\a.sdf" with its leading space. With no match
-            // the result is empty, and an empty data source later maps to SQL Server.
-            Match match = Regex.Match(ConnectionString, @"Data Source\s*=(.+?);");
+            // The key is matched in any case and the value ends at the first semicolon or at the
+            // end. For example, "Data Source = C:\db\a.sdf; password=x" yields " C:\db\a.sdf" with
+            // its leading space. With no match the result is empty, and an empty data source later
+            // maps to SQL Server.
+            Match match = Regex.Match(ConnectionString, @"Data Source\s*=([^;]+)", RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 return match.Groups[1].Value;
@@ -69,12 +70,13 @@ namespace DBEngineInternal
 
         private DBType GetDBTypeFromDatasource(string Datasource)
         {
-            // Only the text after the last dot counts. "sdf" and "sqlite" are matched in any case;
-            // any other extension, or a name with no dot, is treated as SQL Server.
+            // Only the text after the last dot counts, without surrounding white space. "sdf" and
+            // "sqlite" are matched in any case; any other extension, or a name with no dot, is
+            // treated as SQL Server.
             Match match = Regex.Match(Datasource, @"\.([^.]*)$");
             if (match.Success)
             {
-                switch(match.Groups[1].Value.ToLower())
+                switch(match.Groups[1].Value.Trim().ToLower())
                 {
                     case "sdf":
                         return DBType.SDF;
@@ -116,6 +118,9 @@ namespace DBEngineInternal
                         break;
                 }
             }
+
+            if (fConn != null)
+                fConn.Close();
 
             switch (databaseType)
             {

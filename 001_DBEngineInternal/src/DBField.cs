@@ -81,7 +81,7 @@ namespace DBEngineInternal
 
         public string ProviderType
         {
-            get { return fRow["DataType"].ToString(); }
+            get { return fRow["ProviderType"].ToString(); }
         }
 
         public bool IsAutoIncrement

@@ -47,7 +47,7 @@ namespace DBEngineInternal
             }
             catch
             {
-                fResultSet = null;
+                Close();
                 return false;
             }
 
@@ -60,7 +60,7 @@ namespace DBEngineInternal
         /// </summary>
         public void Close()
         {
-            if (fFields.RecordCount() > 0)
+            if ((fFields != null) && (fFields.RecordCount() > 0))
             {
                 fFields.Clear();
                 fFields = null;

@@ -34,7 +34,7 @@ namespace COMASMReg
             {
                 // A leading '-' is rewritten to '/', so "-u" and "/u" are accepted alike.
                 // Comparisons below are case-insensitive.
-                if (args[i].Substring(0,1)=="-")
+                if (args[i].StartsWith("-", StringComparison.Ordinal))
                 {
                     args[i] = "/" + args[i].Remove(0, 1);
                 }
