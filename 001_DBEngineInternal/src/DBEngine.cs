@@ -120,7 +120,7 @@ namespace DBEngineInternal
             }
 
             if (fConn != null)
-                fConn.Close();
+                Disconnect();
 
             switch (databaseType)
             {
