@@ -8,8 +8,8 @@ namespace COMASMReg
     class Program
     {
 
-        static bool SvitchToUninstall = false;
-        static bool SwithcToHelp = false;
+        static bool SwitchToUninstall = false;
+        static bool SwitchToHelp = false;
         static bool SwitchToTool = false;
         static bool SwitchToConsole = false;
         static bool SwitchToFile = false;
@@ -40,22 +40,22 @@ namespace COMASMReg
                 }
                 if (args[i].ToLower() == "/u")
                 {
-                    SvitchToUninstall = true;
+                    SwitchToUninstall = true;
                     continue;
                 }
                 if (args[i].ToLower() == "/uninstall")
                 {
-                    SvitchToUninstall = true;
+                    SwitchToUninstall = true;
                     continue;
                 }
                 if (args[i].ToLower() == "/?")
                 {
-                    SwithcToHelp = true;
+                    SwitchToHelp = true;
                     continue;
                 }
                 if (args[i].ToLower() == "/help")
                 {
-                    SwithcToHelp = true;
+                    SwitchToHelp = true;
                     continue;
                 }
                 if (args[i].ToLower() == "/tool")
@@ -95,8 +95,8 @@ namespace COMASMReg
             {
                 SwitchToFile = false;
                 SwitchToConsole = false;
-                SwithcToHelp = false;
-                SvitchToUninstall = false;
+                SwitchToHelp = false;
+                SwitchToUninstall = false;
 
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
@@ -110,7 +110,7 @@ namespace COMASMReg
                 Application.Run(mf);
             } else
             
-            if (SwithcToHelp)
+            if (SwitchToHelp)
             {
                 try
                 {
@@ -128,7 +128,7 @@ namespace COMASMReg
                 }
                 catch
                 {
-                    SwithcToHelp = false;
+                    SwitchToHelp = false;
                 }
             } else
             {
@@ -164,7 +164,7 @@ namespace COMASMReg
 
                 PrintAssemblyPath();
                 
-                if (SvitchToUninstall)
+                if (SwitchToUninstall)
                 {
                     cr.UnRegisterAll();
                 } else
