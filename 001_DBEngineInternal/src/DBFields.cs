@@ -21,20 +21,17 @@ namespace DBEngineInternal
 
         public DBFields(DbDataReader AResultSet)
         {
-            DBField dbfield;
-
             fDataTable = new DataTable();
 
             // The schema must be read before Load, because Load reads the reader to the end.
-            DataTable fSchemaTable = AResultSet.GetSchemaTable();
-            fDataTable.Load((IDataReader)AResultSet);
+            DataTable schemaTable = AResultSet.GetSchemaTable();
+            fDataTable.Load(AResultSet);
 
 
             // One DBField is created per schema row, so list order follows column order.
-            foreach(DataRow schemarow in fSchemaTable.Rows)
+            foreach(DataRow schemarow in schemaTable.Rows)
             {
-                dbfield = new DBField(this, schemarow );
-                List.Add(dbfield);
+                List.Add(new DBField(this, schemarow));
             }
 
             fRecNo = 0;
