@@ -18,7 +18,7 @@ namespace Tests
     {
         // COMASMReg's own build folder, of the same configuration as this one.
         private static readonly string ProgramFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "../../../../002_COMASMReg/bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48"));
+            "../../../../COMASMReg/bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48"));
 
         private static readonly string[] UnregistrationLines =
         {
